@@ -5,9 +5,8 @@ using System.Data;
 using System.Runtime.InteropServices;
 using System.IO;
 using System.Text;
-using SYRAVIO.GeneralDAO;
 using SYRAVIO.GeneralBase;
-using SYRAVIO.VALBETOR.DataManage.Gather;
+using SYRAVIO.MIGnet.Base;
 using SYRAVIO.VALBETOR.DataManage.Entity;
 
 
@@ -16,7 +15,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
     /// <summary>
     /// 读写系统文件 的摘要说明。
     /// </summary>
-    public class ReadWriteConfig
+    public class ReadWriteConfig : IReadSetting
     {
         //ini 配置文件名
         private static string filename;
@@ -53,6 +52,10 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
             StringBuilder temp = new StringBuilder(255);
             GetPrivateProfileString(GroupName, key, "", temp, 255, filename);
             return temp.ToString();
+        }
+        public string ReadString(string GroupName, string Key)
+        {
+            return ReadConfig(GroupName, Key);
         }
         static public int WriteConfig(string GroupName, string key, string values)
         {
@@ -695,7 +698,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
                 {
                     if (slave[x] != "")
                     {
-                        slaveS = slaveS + "<a href='actiondo:meldeza_mail_go_infofiled=" + slave[x] + "' title='点击打开附件'>" + slave[x].Remove(0, slave[x].LastIndexOf("\\") + 1) + "</a>&nbsp;&nbsp;";
+                        slaveS = slaveS + "<a href='actiondo:meldeza_mail_go_infofiled=" + slave[x] + "' title='点击打开附件'>" + slave[x].Remove(0, slave[x].LastIndexOf("/") + 1) + "</a>&nbsp;&nbsp;";
                     }
                 }
                 centent = centent.Replace(ReadConfig("PageTempletTag", "Accessory"), slaveS);
@@ -833,7 +836,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
                     break;
                 int start = str.ToString().IndexOf("<MELDEZA:ServerInfo_");
                 int end = str.ToString().IndexOf(">", start + 1);
-                string key = str.ToString().Substring(start + 17, end - (start + 17));
+                string key = str.ToString().Substring(start + 20, end - (start + 20));
                 str = str.Replace("<MELDEZA:ServerInfo_" + key + ">", ReadConfig("ServerInfo", key));
             }
         }
@@ -855,7 +858,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
                     break;
                 int start = str.ToString().IndexOf("<MELDEZA:ServerInfo_");
                 int end = str.ToString().IndexOf(">", start + 1);
-                string key = str.ToString().Substring(start + 17, end - (start + 17));
+                string key = str.ToString().Substring(start + 20, end - (start + 20));
                 str = str.Replace("<MELDEZA:ServerInfo_" + key + ">", ReadConfig("ServerInfo", key));
             }
             return str;

@@ -53,7 +53,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity
         {
             int Count = 0;
             EntityTags tags = new EntityTags();
-            DataTable dt = tags.GetAllEntityByValues(new object[] { name }, new string[] { "TBName" }, "", new string[] { "" }, new string[] { "" }, 0, 0, ref Count);
+            DataTable dt = tags.GetAllEntityByValues(new object[] { name }, new string[] { "TBName" }, "", new string[] { "" }, new string[] { "" }, 0, 0, out Count);
             if (Count > 0)
                 tags.SetEntity(dt.Rows[0]);
             else
@@ -83,7 +83,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity
         {
             int Count = 0;
             EntityTags tags = new EntityTags();
-            tags.GetAllEntityByValues(new object[] { tagname }, new string[] { "TBName" }, "TBID", new string[] { "" }, new string[] { "" }, 0, 0, ref Count);
+            tags.GetAllEntityByValues(new object[] { tagname }, new string[] { "TBName" }, "TBID", new string[] { "" }, new string[] { "" }, 0, 0, out Count);
             if (Count > 0)
             {
                 return true;

@@ -31,7 +31,7 @@ namespace SYRAVIO.VALBETOR.DataManage.DBTEntity
 			else
 				return null;
 		}
-		private string GetKeywords(int ID)
+		internal string GetKeywords(int ID)
 		{
 			string ssql="select tags.name from tags,datatags where datatags.datatableid="+ID.ToString()+" and datatags.tagsid=tags.id ";
 			DataTable dt=DBOper.ExecuteSqlToDataTable(ssql);
