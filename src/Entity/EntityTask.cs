@@ -347,7 +347,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity
             {
                 m_SearchIndex++;
                 if (m_SearchIndex > 8)
-                    DBO.ExecuteSqlScalar("delete * from TaskData where TaskID=" + m_ID + " and LastSearchIndex<" + (m_SearchIndex - 8));
+                    DBO.ExecuteSqlScalar("delete from TaskData where TaskID=" + m_ID + " and LastSearchIndex<" + (m_SearchIndex - 8));
             }
             m_LastExecuteTime = DateTime.Now;
             UpdateInfo(new string[] { "LastExecuteTime", "SearchIndex" }, new object[] { m_LastExecuteTime, m_SearchIndex });
@@ -355,7 +355,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity
 
         protected void DeleteTaskData()
         {
-            DBO.ExecuteSql("delete * from TaskData where TaskID=" + m_ID);
+            DBO.ExecuteSql("delete from TaskData where TaskID=" + m_ID);
         }
     }
 }

@@ -69,7 +69,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity
                 }
                 else
                 {
-                    DBO.ExecuteSql("insert into DownloadHistory(Url,LastModify,Encoding) Values(Url,LastModify,Encoding)"
+                    DBO.ExecuteSql("insert into DownloadHistory(Url,LastModify,Encoding) Values(@Url,@LastModify,@Encoding)"
                         , new string[] { "Url", "LastModify", "Encoding" }, new object[] { Url, LastModify, Encoding });
                     ID = Convert.ToInt32(DBO.ExecuteSqlScalar("select ID from DownloadHistory where Url=@Url"
                         , new string[] { "Url" }, new object[] { Url }));

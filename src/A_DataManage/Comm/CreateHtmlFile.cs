@@ -530,7 +530,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
 		{
 			dtData.DataSet.DataSetName="data";
 			dtData.TableName="item";
-			StreamWriter sw=new  StreamWriter(FileName,false,Encoding.Default);
+			StreamWriter sw=new  StreamWriter(FileName,false,Encoding.GetEncoding("GB2312"));
 			sw.WriteLine("<?xml version=\"1.0\" encoding=\"gb2312\"?>");
 			sw.WriteLine("<channel>");
 			sw.WriteLine(TaskXml);

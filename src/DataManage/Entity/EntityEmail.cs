@@ -94,9 +94,9 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity {
         /// </summary>
         public void DeleteSlave() {
             if (TBSlave != "") {
-                int prev = TBSlave.Split(',')[0].LastIndexOf("\\"),
-                    next = TBSlave.Split(',')[0].LastIndexOf("\\", prev - 1);
-                string dir = ReadWriteConfig.ApplicationPath + "\\sourcefile\\sourceMail\\" + TBTaskID + "\\" + TBSlave.Split(',')[0].Substring(next, prev - next);
+                int prev = TBSlave.Split(',')[0].LastIndexOf("/"),
+                    next = TBSlave.Split(',')[0].LastIndexOf("/", prev - 1);
+                string dir = ReadWriteConfig.ApplicationPath + "sourcefile/sourceMail/" + TBTaskID + "/" + TBSlave.Split(',')[0].Substring(next, prev - next);
                 // 如果文件夹存在 删除带文件夹
                 if (Directory.Exists(dir)) Directory.Delete(dir, true);
             }
@@ -119,7 +119,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity {
             pop.Authenticate(username, password);
             int count = pop.GetMessageCount();
             imp.TaskProgressChanged(-10, count + 1);
-            string fileaddress = ReadWriteConfig.ApplicationPath + "\\sourcefile\\sourceMail\\" + task.TBID;
+            string fileaddress = ReadWriteConfig.ApplicationPath + "sourcefile/sourceMail/" + task.TBID;
             for (int i = count; i >= 1; i--) {
                 imp.TaskProgressChanged(-10, -1);
                 if (dis()) {
@@ -152,10 +152,10 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity {
                             Attachment attachment = message.GetAttachment(n);
                             string filename = message.GetAttachmentFileName(attachment);
                             if (filename.ToLower() != "body.htm") {
-                                string newfile = fileaddress + "\\" + em.TBTime.ToString().Replace(" ", "").Replace(":", "");
+                                string newfile = fileaddress + "/" + em.TBTime.ToString().Replace(" ", "").Replace(":", "").Replace("/", "");
                                 if (!Directory.Exists(newfile)) Directory.CreateDirectory(newfile);
-                                message.SaveAttachment(attachment, newfile + "\\" + filename);
-                                em.TBSlave = em.TBSlave + newfile + "\\" + filename + ",".Replace(fileaddress, "");
+                                message.SaveAttachment(attachment, newfile + "/" + filename);
+                                em.TBSlave = em.TBSlave + newfile + "/" + filename + ",".Replace(fileaddress, "");
                             }
                         }
                         if (em.TBSlave != "") em.TBSlave = em.TBSlave.Remove(em.TBSlave.LastIndexOf(","), 1).Replace(ReadWriteConfig.ApplicationPath, "");

@@ -109,7 +109,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity {
         }
 
         private static string GetDateTime(string mDate) {
-            try { return Convert.ToDateTime(mDate).ToString("yyyy-MM-dd hh:mm:ss"); }
+            try { return Convert.ToDateTime(mDate).ToString("yyyy-MM-dd HH:mm:ss"); }
             catch (Exception) { return ""; }
         }
 
@@ -138,7 +138,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity {
                 if (dt.Rows.Count > 0) {
                     if (dt.Rows[0][1].ToString().IndexOf(Infos[4]) == -1) {
                         DBO.ExecuteSql("update TaskData set LastSearchIndex=" + SearchIndex.ToString()+",Score=Score+" + Score.ToString()
-                                                                                      + ",Source=Source+@Source where ID=" + dt.Rows[0][0].ToString(),
+                                                                                      + ",Source=Source||@Source where ID=" + dt.Rows[0][0].ToString(),
                                                                        new string[] { "Source" },
                                                                        new object[] { Infos[4] });
                     }

@@ -60,7 +60,7 @@ namespace SYRAVIO.VALBETOR.DataManage
 		}
 		public static bool ExportResourceBag(int dirid,string filename,IShowProgress ShowProgress)
 		{
-			StreamWriter sw=new StreamWriter(filename,false,System.Text.Encoding.Default);
+			StreamWriter sw=new StreamWriter(filename,false,System.Text.Encoding.GetEncoding("GB2312"));
 			sw.WriteLine("<?xml version=\"1.0\" encoding=\"GB2312\" ?>");
 			sw.WriteLine("<copyright>");
 			//信号通道的信息-Start
