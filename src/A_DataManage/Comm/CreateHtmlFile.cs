@@ -148,7 +148,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
                 }
                 else//替换，替换后，对后面替换位置偏差
                 {
-                    if (strL.LastIndexOf("<", index) > strL.LastIndexOf(">", index))
+                    if (strL.LastIndexOf("<", index) <= strL.LastIndexOf(">", index))
                         al.Add(index);
                 }
             }

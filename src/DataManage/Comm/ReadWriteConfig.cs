@@ -504,7 +504,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
                 }
                 else
                 {
-                    if (tempstr.LastIndexOf("<", index) > tempstr.LastIndexOf(">", index))
+                    if (tempstr.LastIndexOf("<", index) <= tempstr.LastIndexOf(">", index))
                         ary.Add(index);
                 }
             }
