@@ -24,8 +24,8 @@ namespace DataManage.Tests
 
         public MailTests()
         {
-            foreach (string Folder in new[] { "new", "cur" })
-                foreach (string File in Directory.GetFiles(Maildir + Folder)) System.IO.File.Delete(File);
+            foreach (string Box in new[] { "new", "cur" })
+                foreach (string File in Directory.GetFiles(Maildir + Box)) System.IO.File.Delete(File);
         }
 
         private static void Deliver(string Name, MimeMessage Message)
