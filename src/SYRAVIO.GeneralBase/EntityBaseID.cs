@@ -136,12 +136,18 @@ namespace SYRAVIO.GeneralBase
             for (int i = 0; i < CheckCount; i++)
                 Where += (i > 0 ? " and " : "") + "[" + Fields[i] + "] is " + Names[i];
             object ID = DBO.ExecuteSqlScalar("select [ID] from [" + TableName + "] where " + Where, Names, Values);
-            if (ID == null)
-                return Convert.ToInt32(DBO.ExecuteSqlScalar("insert into [" + TableName + "]([" + string.Join("],[", Fields) + "]) values("
-                    + string.Join(",", Names) + ");select last_insert_rowid()", Names, Values));
+            if (ID == null) return Insert(TableName, Fields, Values);
             if (CheckCount < Fields.Length)
                 DBO.ExecuteSql("update [" + TableName + "] set " + DBAccess.DBOperator.SetList(Fields, Names, CheckCount, Fields.Length) + " where [ID]=" + ID.ToString(), Names, Values);
             return Convert.ToInt32(ID);
+        }
+
+        //插入记录，返回新记录的编号
+        private static int Insert(string TableName, string[] Fields, object[] Values)
+        {
+            string[] Names = DBAccess.DBOperator.ParameterNames(Fields.Length);
+            return Convert.ToInt32(DBO.ExecuteSqlScalar("insert into [" + TableName + "]([" + string.Join("],[", Fields) + "]) values("
+                + string.Join(",", Names) + ");select last_insert_rowid()", Names, Values));
         }
 
         /// <summary>
@@ -201,11 +207,9 @@ namespace SYRAVIO.GeneralBase
         public int AddEntity(string Properties)
         {
             string[] Props = Properties.Split(',');
-            string[] Names = DBAccess.DBOperator.ParameterNames(Props.Length);
             try
             {
-                m_ID = Convert.ToInt32(ExecuteSqlScalar("insert into [" + m_TableName + "]([" + string.Join("],[", GetFields(Props)) + "]) values("
-                    + string.Join(",", Names) + ");select last_insert_rowid()", Names, GetValues(Props)));
+                m_ID = Insert(m_TableName, GetFields(Props), GetValues(Props));
                 return m_ID;
             }
             catch (Exception ex)

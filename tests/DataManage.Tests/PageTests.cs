@@ -76,7 +76,7 @@ namespace DataManage.Tests
             NoTagLeft(Html);
             Assert.Contains("title='点击打开附件'>a.txt</a>", Html);
             Assert.Contains("title='点击打开附件'>报告.doc</a>", Html);
-            Assert.Contains("&quot;张三&quot;&lt;z@a.com&gt;".Replace("&quot;", "\""), Html);
+            Assert.Contains("\"张三\"&lt;z@a.com&gt;", Html);
             Assert.Contains("<td>2.00K</td>", Html);
             Assert.Contains("<title> <a href=javascript:meldeza_go_task('1|收件箱')>收件箱</a>_邮件 ", Html);
         }

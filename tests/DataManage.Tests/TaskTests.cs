@@ -57,7 +57,7 @@ namespace DataManage.Tests
             Assert.Equal("KEYWORD=手机 价格&COUNT=10", Loaded.TBCondition);
             Assert.Equal(5, Loaded.m_AutoSave.AutoSaveDirID);
             Assert.Equal(News.TBID, Loaded.ResourceID);
-            Assert.True(Loaded.IsNameExistInSource("手机价格") == false);
+            Assert.False(Loaded.IsNameExistInSource("手机价格"));
             Assert.True(new GatherTask(News).IsNameExistInSource("手机价格"));
 
             Insert("insert into LWebSite(Name,Url) values('新浪','http://sina')");
