@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using System.Security.Cryptography;
+using System.Text;
 using SYRAVIO.GeneralBase;
 using SYRAVIO.VALBETOR.DataManage.Comm;
 using SYRAVIO.VALBETOR.DataManage.DBTEntity;
@@ -155,6 +157,12 @@ namespace DataManage.Tests
             Assert.Equal(0, Data.TBStatus);
             Assert.Equal(2, EntityBase.DBO.SelectCount("TaskData", "1=1"));
             Assert.Equal(3, Convert.ToInt32(EntityBaseID.ExecuteSqlScalar("select LastSearchIndex from TaskData where ID=" + First)));
+
+            // a row saved by an earlier run of the program: the hash of title+desc is the same in every process
+            int Earlier = Insert("insert into TaskData(TaskID,URL,Title,[Desc],Source,hashcode) values(3,'http://old','旧','述','新浪;',"
+                + BitConverter.ToInt32(MD5.HashData(Encoding.UTF8.GetBytes("旧述")), 0) + ")");
+            Assert.Equal(-1, EntityTaskData.SaveInfos(3, 1, 1, Info("旧", "http://new", "述", "搜狐", ""), false, false));
+            Assert.Equal("新浪;搜狐;", new EntityTaskData(Earlier).TBSource);
         }
 
         [Fact]

@@ -131,7 +131,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity {
                     return ID;
                 }
 
-                int hashcode = Convert.ToString(Infos[0] + Infos[2]).GetHashCode();
+                int hashcode = BitConverter.ToInt32(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(Infos[0] + Infos[2])), 0);
                 Infos[4] = Infos[4] + ";";
                 // 判断是否有相同的。如有相同的则把来源合并
                 DataTable dt = DBO.ExecuteSqlToDataTable("select ID,Source from TaskData where TaskID=" + TaskID.ToString() + " and ( URL='"+Infos[1].Replace("'","''")+"' or hashcode="+hashcode+")");
