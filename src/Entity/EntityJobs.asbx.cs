@@ -238,7 +238,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity
             Trace.WriteLine("开始时间：" + DateTime.Now.ToString() + "  " + DateTime.Now.Millisecond.ToString());
             for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
             {
-                if (IDs.Trim() == "" || IDs.IndexOf(ds.Tables[0].Rows[i]["ID"].ToString()) == -1)
+                if (IDs.Trim() == "" || ("," + IDs + ",").IndexOf("," + ds.Tables[0].Rows[i]["ID"].ToString() + ",") == -1)
                 {
 
                     string sqlStr = "INSERT INTO [Job]([TaskID],[JobID],[Name],[EnterpriseName],[EnterpriseID],[EnterpriseInfo],[Type],[Salary],[Scale],[Address],[Degree],[OtherLanguage],[Description],[PubDate],[TimeLimit],[Experience],[AgeRequest],[Amount],[Status]) ";

@@ -38,6 +38,9 @@ namespace DataManage.Tests
             EntityJob Loaded = new EntityJob(Convert.ToInt32(dt.Rows[0]["ID"]));
             Assert.Equal(new object[] { "程序员", "介绍", "软件", "写程序 & 测试", "2008-5-6", "30天", 1 },
                 new object[] { Loaded.TBName, Loaded.TBEnterpriseInfo, Loaded.TBType, Loaded.TBDescription, Loaded.TBPubDate, Loaded.TBTimeLimit, Loaded.TBStatus });
+
+            EntityJob.SetJobTable("head^<jobs>" + Job(20, "助理") + "</jobs>", 7, 4); // 20 stands inside 202
+            Assert.Equal(20, Convert.ToInt32(Jobs(7).Rows[0]["JobID"]));
         }
 
         [Fact]
