@@ -77,6 +77,14 @@ namespace DataManage.Tests
             Assert.Equal(New, new EntityDataTable(Repeat).TBDirectoryID);
             Assert.True(new EntityDataTable(Target).IsNew);
             Assert.Equal(1205, EntityDirectory.UniteDir(Old, New, Answer));
+
+            int From = Dir("甲", 0), To = Dir("乙", 0);
+            int Kept = Data(From, "重复", "http://k", "", DateTime.Now);
+            int Moved = Data(From, "新的", "http://m", "", DateTime.Now);
+            Data(To, "目标", "http://k", "", DateTime.Now);
+            Assert.Equal(1205, EntityDirectory.UniteDir(From, To, new Answers { More = 1 })); // skip repeats, for all
+            Assert.Equal(From, new EntityDataTable(Kept).TBDirectoryID);
+            Assert.Equal(To, new EntityDataTable(Moved).TBDirectoryID);
         }
 
         [Fact]

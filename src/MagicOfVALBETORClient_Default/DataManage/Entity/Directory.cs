@@ -189,7 +189,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity
 					}
 				}
 
-				if( ((sameoption & 2) != 0) || ((!ishas) && sameoption == 0))
+				if( ((sameoption & 2) != 0) || (!ishas))
 				{
 					olddataentity.TBDirectoryID=newdirid;
 					if(olddataentity.ModifyEntity("TBID","TBDirectoryID")<0)
