@@ -161,3 +161,8 @@ create table [TaskDownloadHistory] (
     [TaskID] int default 0,
     [DownloadID] int default 0
 );
+-- 删除数据时同时删除其标签关联
+create trigger [DataTableDelete] after delete on [DataTable]
+begin
+    delete from [DataTags] where [DataTableID]=old.[ID];
+end;

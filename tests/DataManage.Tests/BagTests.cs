@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -93,6 +94,7 @@ namespace DataManage.Tests
             Answer = new Answers { More = 1 };
             Assert.Equal("1", Work(3, Target.ToString(), Folder + "news.xml", Answer));
             Assert.Equal(4, EntityBase.DBO.SelectCount("DataTable", "1=1"));
+            Assert.Equal(new[] { 2, 2 }, EntityTags.GetAllTags().Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["sum"]))); // the replaced copy's tag links are gone
         }
     }
 }
