@@ -192,10 +192,11 @@ namespace DataManage.Tests
 
             Writer.SetAddInfoPage(Sports, Template("InfoAdd.htm"), Folder + "add.htm", new[] { "手机", "标题", "一\r\n  二<", null, "摘要" }, "http://a", null);
             Html = Page("add.htm");
+            NoTagLeft(Html);
             Assert.Contains("<option selected value=" + Sports + ">", Html);
             Assert.Contains("<div>&nbsp;&nbsp;一<br>&nbsp;&nbsp;二&lt;</div>", Html);
             Assert.Contains("value=\"http://a\"", Html);
-            Writer.SetAddInfoPage(0, Template("InfoAdd.htm"), Folder + "edit.htm", null, null,
+            Writer.SetAddInfoPage(0, Template("InfoModify.htm"), Folder + "edit.htm", null, null,
                 new[] { News.ToString(), "2008-1-1", "张三", "1", "", "新浪", "a.jpg", "a.htm", "7" });
             Html = Page("edit.htm");
             NoTagLeft(Html);
