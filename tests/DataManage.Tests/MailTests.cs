@@ -65,7 +65,7 @@ namespace DataManage.Tests
             BodyBuilder Builder = new BodyBuilder();
             Builder.TextBody = "报告见附件";
             Builder.HtmlBody = "<p>报告见附件</p>";
-            Builder.Attachments.Add("报告.txt", System.Text.Encoding.UTF8.GetBytes("附件内容"));
+            ((MimePart)Builder.Attachments.Add("报告.txt", System.Text.Encoding.UTF8.GetBytes("附件内容"))).FileName = "../报告.txt";
             MimeMessage WithFile = new MimeMessage();
             WithFile.Subject = "报告";
             WithFile.Body = Builder.ToMessageBody();
@@ -86,6 +86,7 @@ namespace DataManage.Tests
             Assert.Equal("<p>报告见附件</p>", Report.TBContent.TrimEnd());
             Assert.StartsWith("sourcefile/sourceMail/" + Task.TBID + "/", Report.TBSlave);
             Assert.EndsWith("/报告.txt", Report.TBSlave);
+            Assert.DoesNotContain("..", Report.TBSlave); // saved in the mail's own folder
             Assert.Equal("附件内容", File.ReadAllText(Folder + Report.TBSlave));
 
             Assert.Equal(Report.TBID, EntityEmail.IsRepeat(Report.TBName, Report.TBTime, Report.TBMax, Task.TBID));

@@ -150,7 +150,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity {
                         em.TBSearchIndex = task.TBSearchIndex;
                         for (int n = 0; n < message.AttachmentCount; n++) {
                             Attachment attachment = message.GetAttachment(n);
-                            string filename = message.GetAttachmentFileName(attachment);
+                            string filename = Path.GetFileName(message.GetAttachmentFileName(attachment));
                             if (filename.ToLower() != "body.htm") {
                                 string newfile = fileaddress + "/" + em.TBTime.ToString().Replace(" ", "").Replace(":", "").Replace("/", "");
                                 if (!Directory.Exists(newfile)) Directory.CreateDirectory(newfile);
