@@ -102,7 +102,7 @@ namespace DataManage.Tests
         }
 
         [Fact]
-        public void MailboxIsEmptiedWhenNotKeptAndStopSkipsMessages()
+        public void MailboxIsEmptiedWhenNotKeptButNotWhenStopped()
         {
             MimeMessage Message = new MimeMessage();
             Message.Subject = "一";
@@ -111,6 +111,9 @@ namespace DataManage.Tests
             GatherTask Task = MailTask("False");
             EntityEmail.GetMailContent(Task, this, () => true);
             Assert.Equal(0, EntityBase.DBO.SelectCount("Email", "1=1"));
+            Assert.Equal(1, MailboxCount());
+            EntityEmail.GetMailContent(Task, this, () => false);
+            Assert.Equal(1, EntityBase.DBO.SelectCount("Email", "1=1"));
             Assert.Equal(0, MailboxCount());
         }
 

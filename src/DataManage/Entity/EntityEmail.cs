@@ -120,9 +120,11 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity {
             int count = pop.GetMessageCount();
             imp.TaskProgressChanged(-10, count + 1);
             string fileaddress = ReadWriteConfig.ApplicationPath + "sourcefile/sourceMail/" + task.TBID;
+            bool stopped = false;
             for (int i = count; i >= 1; i--) {
                 imp.TaskProgressChanged(-10, -1);
                 if (dis()) {
+                    stopped = true;
                     continue;
                 }
                 Message message = pop.GetMessage(i, false);
@@ -163,7 +165,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity {
                     }
                 }
             }
-            if (count > 0 && !Convert.ToBoolean(task.TBAutoDispose)) pop.DeleteAllMessages();
+            if (count > 0 && !stopped && !Convert.ToBoolean(task.TBAutoDispose)) pop.DeleteAllMessages();
             pop.QUIT();
             imp.TaskProgressChanged(-10, -1);
         }
