@@ -43,7 +43,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity {
         }
 
         protected override EntityBaseID NewObject {
-            get { return new EntityDirectory(this.TableName); }
+            get { return new EntityWebSite(this.TableName); }
         }
 
         protected override bool SetEntity(DataRow dr) {
