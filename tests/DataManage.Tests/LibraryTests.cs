@@ -42,8 +42,10 @@ namespace DataManage.Tests
             Assert.Equal(News, Dir("新闻", 0));
             EntityDirectory Directory = new EntityDirectory(Sports);
             Directory.TBName = "体育新闻";
+            Directory.TBTagType = 1;
             Directory.Update();
             Assert.Equal("体育新闻", new EntityDirectory(Sports).TBName);
+            Assert.Equal(1, new EntityDirectory(Sports).TBTagType);
             Assert.Equal("体育的说明", new EntityDirectory(Sports).ToolTipText);
 
             string Select = EntityDirectory.GetClassSelect("0", Sports.ToString());
@@ -57,6 +59,11 @@ namespace DataManage.Tests
             int A = Data(Sports, "a", "http://a", "", DateTime.Now), B = Data(Sports, "b", "http://b", "", DateTime.Now);
             Assert.Equal(A + "," + B, EntityDirectory.GetDataIDByDirId(Sports));
             Assert.Equal("", EntityDirectory.GetDataIDByDirId(News));
+            Directory = new EntityDirectory();
+            Directory.TBName = "图片";
+            Directory.TBTagType = 1;
+            Directory.Update();
+            Assert.Equal(1, new EntityDirectory(Directory.TBID).TBTagType);
         }
 
         [Fact]

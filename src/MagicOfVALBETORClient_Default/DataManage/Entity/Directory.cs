@@ -69,11 +69,11 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity
 		{
 			if(this.IsNew)
 			{
-				this.m_ID = CheckSaveInfo(this.TableName,new string[]{"Name","Desc","ParentID"},
-					new object[]{this.m_Name,this.m_Desc,this.m_ParentID});
+				this.m_ID = CheckSaveInfo(this.TableName,new string[]{"Name","Desc","ParentID","TagType"},
+					new object[]{this.m_Name,this.m_Desc,this.m_ParentID,this.m_TagType});
 			}
-			else UpdateInfo(new string[]{"Name","Desc","ParentID"},
-				new object[]{this.m_Name,this.m_Desc,this.m_ParentID});
+			else UpdateInfo(new string[]{"Name","Desc","ParentID","TagType"},
+				new object[]{this.m_Name,this.m_Desc,this.m_ParentID,this.m_TagType});
 		}
 		
 		#region 静态方法
