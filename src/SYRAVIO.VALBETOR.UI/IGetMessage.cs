@@ -9,7 +9,7 @@ namespace SYRAVIO.VALBETOR.UI
         /// 多选的问题
         /// </summary>
         /// <param name="MessageID">消息编号，如-1109:遇到相同的数据</param>
-        /// <returns>位1:全部如此；位2:覆盖（1为覆盖）</returns>
+        /// <returns>位1:全部如此；位2:覆盖</returns>
         int GetMessageMore(int MessageID);
 
         /// <summary>

@@ -56,8 +56,10 @@ namespace DataManage.Tests
             Assert.Empty(Answer.Asked);
             Assert.Contains("正在导入:体育", Answer.Progress);
 
+            Answer = new Answers { More = 2 }; // replace this one, ask again
             Work(1, Target.ToString(), Bag, Answer);
-            Assert.Equal(new[] { -1210, -1109 }, Answer.Asked.Distinct());
+            Assert.Equal(new[] { -1210, -1109, -1210, -1109 }, Answer.Asked);
+            Assert.NotEqual(Copy.TBID, EntityDataTable.IsRepeat(Copy.TBURL, NewNews));
             Assert.Equal(4, EntityBase.DBO.SelectCount("DataTable", "1=1"));
             Assert.Equal(5, EntityBase.DBO.SelectCount("Directory", "1=1"));
             Assert.Equal(2, EntityBase.DBO.SelectCount("Tags", "1=1"));
@@ -89,10 +91,12 @@ namespace DataManage.Tests
                 new object[] { Copy.TBTitle, Copy.TBContent, Copy.GetAllTagsByDataId(), Copy.TBDirectoryID });
             Assert.Empty(Answer.Asked);
 
-            Assert.Equal("0", Work(3, Target.ToString(), Folder + "news.xml", Answer));
+            Answer = new Answers { More = 1 }; // skip repeats, for all
+            Assert.Equal("0", Work(3, Target.ToString(), Folder + "two.xml", Answer));
             Assert.Equal(new[] { -1109 }, Answer.Asked);
-            Answer = new Answers { More = 1 };
-            Assert.Equal("1", Work(3, Target.ToString(), Folder + "news.xml", Answer));
+            Answer = new Answers { More = 2 }; // replace this one, ask again
+            Assert.Equal("2", Work(3, Target.ToString(), Folder + "two.xml", Answer));
+            Assert.Equal(new[] { -1109, -1109 }, Answer.Asked);
             Assert.Equal(4, EntityBase.DBO.SelectCount("DataTable", "1=1"));
             Assert.Equal(new[] { 2, 2 }, EntityTags.GetAllTags().Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["sum"]))); // the replaced copy's tag links are gone
         }

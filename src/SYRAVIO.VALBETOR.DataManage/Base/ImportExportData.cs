@@ -163,8 +163,8 @@ namespace SYRAVIO.VALBETOR.DataManage
 			else
 			{
 				bool twice=false;//twice==true不问了
-				if(dirreplace==0){dirreplace=GetMessage.GetMessageMore(-1210);}
-				if(dirreplace==1||twice==true)
+				if((dirreplace&1)==0){dirreplace=GetMessage.GetMessageMore(-1210);}
+				if((dirreplace&2)!=0||twice==true)
 				{
 					EntityDirectory newEntityDirectory=new EntityDirectory(newid);
 					newEntityDirectory.TBName=tmpname;
@@ -204,8 +204,8 @@ namespace SYRAVIO.VALBETOR.DataManage
 					else
 					{
 						bool twice=false;//twice==true不问了
-						if(replace==0){replace=GetMessage.GetMessageMore(-1109);}
-						if(replace==1||twice==true)
+						if((replace&1)==0){replace=GetMessage.GetMessageMore(-1109);}
+						if((replace&2)!=0||twice==true)
 						{
 							EntityDataTable TmpED=new EntityDataTable(tmpid);
 							TmpED.DeleteEntity("TBID");

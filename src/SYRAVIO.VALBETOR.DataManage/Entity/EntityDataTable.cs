@@ -187,8 +187,8 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity
                 int OldID = IsRepeat(Data.TBURL, DirectoryID);
                 if (OldID != -1)
                 {
-                    if (replace == 0) replace = GetMessage.GetMessageMore(-1109);
-                    if (replace != 1) continue;
+                    if ((replace & 1) == 0) replace = GetMessage.GetMessageMore(-1109);
+                    if ((replace & 2) == 0) continue;
                     new EntityDataTable(OldID).DeleteEntity("TBID");
                 }
                 if (AddDataByNewEntityData(Data, Item["Keywords"].InnerText) > 0) Count++;
