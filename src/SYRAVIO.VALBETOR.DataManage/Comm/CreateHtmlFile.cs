@@ -59,7 +59,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
 			}
 		}
 		//数据状态影响到了复选框风格,这样实在不好
-		private void TempFun1(StringBuilder head,int DataStatus)
+		private void SetStatusStyle(StringBuilder head,int DataStatus)
 		{
 			head.Replace(m_Setting.ReadString("PageTempletTag","InfoStyle"),DataStatus==1?"display:none":"");
 			head.Replace(m_Setting.ReadString("PageTempletTag","InfoStyleBack"),DataStatus!=1?"display:none":"");
@@ -78,9 +78,9 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
 		{
 			while(str.ToString().IndexOf("<ZHLD:ServerInfo_")!=-1)
 			{
-				int param=str.ToString().IndexOf("<ZHLD:ServerInfo_");
-				int end=str.ToString().IndexOf(">",param+1);
-				string key=str.ToString().Substring(param+17,end-(param+17));
+				int start=str.ToString().IndexOf("<ZHLD:ServerInfo_");
+				int end=str.ToString().IndexOf(">",start+1);
+				string key=str.ToString().Substring(start+17,end-(start+17));
 				str=str.Replace("<ZHLD:ServerInfo_" + key + ">",m_Setting.ReadString("ServerInfo",key));
 			}
 		}
@@ -367,7 +367,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
 
 			//替换单选框
 			ReplaceRadioButtong(HeadBuilder,"InfoStatus",3,DataStatus);
-			TempFun1(HeadBuilder,DataStatus);
+			SetStatusStyle(HeadBuilder,DataStatus);
 			if(m_Serach!="") HeadBuilder.Replace(m_Setting.ReadString("PageTempletTag","InfoSerach"),m_Serach);
 			//替换排序信息
 			HeadBuilder.Replace(m_Setting.ReadString("PageTempletTag","InfoOptionTitle"),m_Order=="0"?"selected":"");
@@ -395,7 +395,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
 				ret.Replace(m_Setting.ReadString("PageTempletTag","InfoKeyWords"),dt.Rows[i]["KeyWords"].ToString());
 				ret.Replace(m_Setting.ReadString("PageTempletTag","InfoIsNew"),Convert.ToInt32(dt.Rows[i]["SearchIndex"].ToString())==searchindex?"":"none");
 				ret.Replace(m_Setting.ReadString("PageTempletTag","InfoSourceTime"),dt.Rows[i]["SourceReleaseTime"].ToString());
-				TempFun1(ret,DataStatus);
+				SetStatusStyle(ret,DataStatus);
 				SetTagByID(ret,"InfoSaveTag",dt.Rows[i]["IsSaved"].ToString()=="False"?0:1);
 				SetTagByID(ret,"InfoDisposeImage",Convert.ToInt32(dt.Rows[i]["DisposeStatus"]));
 				SetTagByID(ret,"InfoReadeImage",Convert.ToInt32(dt.Rows[i]["ReadSign"]));

@@ -143,7 +143,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
 
 
             string list = "";
-            int tattus = 0;
+            int newcount = 0;
             int allcount = 0;
             for (int i = 0; i < taskS.Count; i++)
             {
@@ -151,11 +151,11 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
                 list += "<a href='actiondo:meldeza_task_go_task=" + taskS[i].ToString().Split('\n')[0] + "'>"
                     + taskS[i].ToString().Split('\n')[1] + "</a>";
                 allcount += System.Convert.ToInt32(taskS[i].ToString().Split('\n')[2]);
-                tattus += System.Convert.ToInt32(taskS[i].ToString().Split('\n')[3]);
+                newcount += System.Convert.ToInt32(taskS[i].ToString().Split('\n')[3]);
             }
             source = source.Replace(ReadConfig("PageTempletTag", "ModeTasks"), " " + list + " ");
             source = source.Replace(ReadConfig("PageTempletTag", "ModeAllData"), allcount.ToString());
-            source = source.Replace(ReadConfig("PageTempletTag", "ModeNewDataCount"), tattus.ToString());
+            source = source.Replace(ReadConfig("PageTempletTag", "ModeNewDataCount"), newcount.ToString());
             //任务
             source = source.Replace(ReadConfig("PageTempletTag", "ModeIndexTaskSum"), taskS.Count.ToString());
 
@@ -805,7 +805,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
             }
         }
         //截取指定长度
-        static public string Return_sortstring(string a, int b)
+        static public string Return_sortstring(string a, int MaxLength)
         {
             if (a == null) return string.Empty;
             char[] strchar = a.ToCharArray();
@@ -821,7 +821,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
                 {
                     number += 3;
                 }
-                if (number >= b * 5)
+                if (number >= MaxLength * 5)
                 {
                     return a.Remove(s, a.Length - s) + "...";
                 }

@@ -313,14 +313,14 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity
 		//获取所有子目录ID
 		static public System.Collections.ArrayList GetChildDirID(int dirid)
 		{
-			System.Collections.ArrayList nepl=new System.Collections.ArrayList();
+			System.Collections.ArrayList ids=new System.Collections.ArrayList();
 
 			foreach(DataRow dr in SYRAVIO.GeneralBase.EntityBase.DBO.ExecuteSqlToDataTable("select ID from directory where ParentID="+dirid+" Order by ID").Rows)
 			{
-				nepl.Add(dr[0]);
+				ids.Add(dr[0]);
 			}
 
-			return nepl;
+			return ids;
 		}
 
 		//添加该目录记下的所有记录到xml中
@@ -364,10 +364,10 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity
 			}
 
 			//子目录
-			int coun=0;
+			int subcount=0;
 			DataTable dtt=dire.GetAllEntityByValues(new object[]{dire.TBID},new string[]{"TBParentID"},"TBID,TBName",
-				new string[]{""},new string[]{""},0,0,out coun);
-			for(int i=0;i<coun;i++)
+				new string[]{""},new string[]{""},0,0,out subcount);
+			for(int i=0;i<subcount;i++)
 			{
 				//记录ID;name  调用自己
 				GetDirBag(Convert.ToInt32(dtt.Rows[i]["ID"]),sw);

@@ -98,9 +98,9 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity
             if ((ResourceType == 2 || ResourceType == 1) && m_Keywords.IsHaveKeywords)
             {
                 int Base = 50;
-                int ShoudldNotHaveKeywordsCount = m_Keywords.KeywordsInStringCount(Title);
-                ShoudldNotHaveKeywordsCount += m_Keywords.KeywordsInStringCount(Abstract);
-                return Score * (1 + (double)ShoudldNotHaveKeywordsCount / Base);
+                int KeywordsCount = m_Keywords.KeywordsInStringCount(Title);
+                KeywordsCount += m_Keywords.KeywordsInStringCount(Abstract);
+                return Score * (1 + (double)KeywordsCount / Base);
             }
             else
                 return Score;

@@ -17,8 +17,8 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity {
 
         public EntityTaskData() {
         }
-        public EntityTaskData(int tagid)
-            : base(tagid) {
+        public EntityTaskData(int ID)
+            : base(ID) {
         }
 
         protected override bool SetEntity(DataRow dr) {

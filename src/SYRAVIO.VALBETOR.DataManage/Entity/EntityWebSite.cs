@@ -12,7 +12,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity {
         private string m_OtherInfo;
 
         public EntityWebSite() { }
-        public EntityWebSite(int tagid) : base(tagid) { }
+        public EntityWebSite(int ID) : base(ID) { }
         public EntityWebSite(string TableName) : base(TableName) { }
 
         public string TBUrl {
