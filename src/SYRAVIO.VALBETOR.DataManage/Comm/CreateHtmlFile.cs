@@ -208,7 +208,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
 			int BeginTag=m_FileContent.ToString().IndexOf(m_Setting.ReadString("PageTempletTag","InfoBeginTag"));
 			int EndTag=m_FileContent.ToString().IndexOf(m_Setting.ReadString("PageTempletTag","InfoEndTag"));
 			StringBuilder HeadBuilder=new StringBuilder(m_FileContent.ToString().Substring(0,BeginTag));
-			string TailHtml=m_FileContent.ToString().Substring(EndTag+m_Setting.ReadString("PageTempletTag","InfoEndTag").ToString().Length);
+			string TailHtml=m_FileContent.ToString().Substring(EndTag+m_Setting.ReadString("PageTempletTag","InfoEndTag").Length);
 			string ContentHtml=m_FileContent.ToString().Substring(BeginTag+m_Setting.ReadString("PageTempletTag","InfoBeginTag").Length,EndTag-(BeginTag+m_Setting.ReadString("PageTempletTag","InfoBeginTag").Length)); 
 			//替换头部信息
 
@@ -340,7 +340,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
 			int BeginTag=m_FileContent.ToString().IndexOf(m_Setting.ReadString("PageTempletTag","InfoBeginTag"));
 			int EndTag=m_FileContent.ToString().IndexOf(m_Setting.ReadString("PageTempletTag","InfoEndTag"));
 			StringBuilder HeadBuilder=new StringBuilder(m_FileContent.ToString().Substring(0,BeginTag));
-			string TailHtml=m_FileContent.ToString().Substring(EndTag+m_Setting.ReadString("PageTempletTag","InfoEndTag").ToString().Length);
+			string TailHtml=m_FileContent.ToString().Substring(EndTag+m_Setting.ReadString("PageTempletTag","InfoEndTag").Length);
 			string ContentHtml=m_FileContent.ToString().Substring(BeginTag+m_Setting.ReadString("PageTempletTag","InfoBeginTag").Length,EndTag-(BeginTag+m_Setting.ReadString("PageTempletTag","InfoBeginTag").Length)); 
 
 			//替换头部信息
@@ -482,9 +482,8 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
 		{
       
 			ReadModepageFile(modepage);
-			string tempr="";
-			string TaskPath,keywords,desc,Title,Content,url;
-			url=Title=Content=desc=keywords=TaskPath=tempr;
+			string keywords,desc,Title,Content,url;
+			url=Title=Content=desc=keywords="";
 			if(strary!=null)
 			{
 				if(null!=strary[0])keywords=strary[0];

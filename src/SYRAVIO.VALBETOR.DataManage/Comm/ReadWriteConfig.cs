@@ -90,7 +90,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
         //设置邮件
         static public void SetEmailContent(int id, string url)
         {
-            EntityEmail ee = new EntityEmail(System.Convert.ToInt32(id));
+            EntityEmail ee = new EntityEmail(id);
             StreamWriter sw = null;
             if (ee.TBContent.ToLower().IndexOf("utf-8") != -1)
                 sw = new StreamWriter(url, false, Encoding.UTF8);
@@ -294,7 +294,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
             int start = source.IndexOf(ReadConfig("PageTempletTag", "InfoBeginTag"));
             int end = source.IndexOf(ReadConfig("PageTempletTag", "InfoEndTag"));
             string beginPage = source.Substring(0, start);
-            string endPage = source.Substring(end + ReadConfig("PageTempletTag", "InfoEndTag").ToString().Length);
+            string endPage = source.Substring(end + ReadConfig("PageTempletTag", "InfoEndTag").Length);
             string modelistMsg = source.Substring(start + ReadConfig("PageTempletTag", "InfoBeginTag").Length, end - (start + ReadConfig("PageTempletTag", "InfoBeginTag").Length));
 
 
@@ -530,7 +530,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
             int start = sb.ToString().IndexOf(ReadConfig("PageTempletTag", "InfoBeginTag"));
             int end = sb.ToString().IndexOf(ReadConfig("PageTempletTag", "InfoEndTag"));
             string beginPage = sb.ToString().Substring(0, start);
-            string endPage = sb.ToString().Substring(end + ReadConfig("PageTempletTag", "InfoEndTag").ToString().Length);
+            string endPage = sb.ToString().Substring(end + ReadConfig("PageTempletTag", "InfoEndTag").Length);
             string modelistMsg = sb.ToString().Substring(start + ReadConfig("PageTempletTag", "InfoBeginTag").Length, end - (start + ReadConfig("PageTempletTag", "InfoBeginTag").Length));
             /////查询条件
             beginPage = beginPage.Replace(ReadConfig("PageTempletTag", "InfoSerach"), m_Serach);
@@ -669,7 +669,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
             int start = source.IndexOf(ReadConfig("PageTempletTag", "InfoBeginTag"));
             int end = source.IndexOf(ReadConfig("PageTempletTag", "InfoEndTag"));
             string beginPage = source.Substring(0, start);
-            string endPage = source.Substring(end + ReadConfig("PageTempletTag", "InfoEndTag").ToString().Length);
+            string endPage = source.Substring(end + ReadConfig("PageTempletTag", "InfoEndTag").Length);
             string modelistMsg = source.Substring(start + ReadConfig("PageTempletTag", "InfoBeginTag").Length, end - (start + ReadConfig("PageTempletTag", "InfoBeginTag").Length));
 
             string list = "";
@@ -683,8 +683,6 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
                 centent = centent.Replace(ReadConfig("PageTempletTag", "InfoTitle"), Return_sortstring(dt.Rows[i]["Name"].ToString(), 20));
                 centent = centent.Replace(ReadConfig("PageTempletTag", "InfoDesc"), dt.Rows[i]["Content"].ToString());
                 centent = centent.Replace(ReadConfig("PageTempletTag", "InfoTime"), dt.Rows[i]["Time"].ToString());
-                System.Globalization.NumberFormatInfo numberFormat = new System.Globalization.NumberFormatInfo();//添加引用命名空间System.Globalization;
-                numberFormat.NumberDecimalDigits = 2;
                 centent = centent.Replace(ReadConfig("PageTempletTag", "InfoMax"), string.Format( "{0:0.00}", System.Convert.ToDouble(dt.Rows[i]["Max"].ToString())/1024 ));
                 centent = centent.Replace(ReadConfig("PageTempletTag", "InfoSource"), Return_sortstring(dt.Rows[i]["Addresser"].ToString().Replace("<", "&lt;").Replace(">", "&gt;"), 16));
 
@@ -856,9 +854,9 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
             {
                 if (str.IndexOf("<MELDEZA:ServerInfo_") == -1)
                     break;
-                int start = str.ToString().IndexOf("<MELDEZA:ServerInfo_");
-                int end = str.ToString().IndexOf(">", start + 1);
-                string key = str.ToString().Substring(start + 20, end - (start + 20));
+                int start = str.IndexOf("<MELDEZA:ServerInfo_");
+                int end = str.IndexOf(">", start + 1);
+                string key = str.Substring(start + 20, end - (start + 20));
                 str = str.Replace("<MELDEZA:ServerInfo_" + key + ">", ReadConfig("ServerInfo", key));
             }
             return str;

@@ -167,7 +167,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity
 					=new SYRAVIO.VALBETOR.DataManage.Entity.EntityDataTable(Convert.ToInt32(str[i]));
 				for(int j=0;j<newstrarray.Length;j++)
 				{
-					if(newstrarray[j].ToString() == "")
+					if(newstrarray[j] == "")
 					{
 						break;
 					}

@@ -112,7 +112,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity {
             string address = untie(condition.Split(',')[0]), username = untie(condition.Split(',')[2]),
                 password = untie(condition.Split(',')[3]), port = "110";
             if (condition.Split(',').Length == 6)
-                port = untie(condition.Split(',')[5]).Split('|')[0].ToString();
+                port = untie(condition.Split(',')[5]).Split('|')[0];
             POPClient pop = new POPClient();
             pop.Disconnect();
             pop.Connect(address, Convert.ToInt32(port));

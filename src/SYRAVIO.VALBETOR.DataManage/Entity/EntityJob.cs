@@ -359,7 +359,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity
             DataSet ds = new DataSet();
             if (ss.Length == 2)
             {
-                TextReader tr = new StringReader(ss[1].ToString());
+                TextReader tr = new StringReader(ss[1]);
                 ds.ReadXml(tr);}
             return ds;
         }

@@ -69,8 +69,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity
         public static DataTable GetAllDataByTag(int tagsid)
         {
             string Sql = "select datatable.* from datatable,datatags where datatags.tagsid=@tagsid and datatags.datatableid=datatable.id order by datatable.createtime desc";
-            DataTable dt = GeneralBase.EntityBaseID.GetTable(Sql, new string[] { "@tagsid" }, new object[] { tagsid });
-            return dt;
+            return GeneralBase.EntityBaseID.GetTable(Sql, new string[] { "@tagsid" }, new object[] { tagsid });
         }
 
 

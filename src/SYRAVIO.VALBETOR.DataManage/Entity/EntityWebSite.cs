@@ -64,8 +64,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity {
         /// <param name="taskid"></param>
         /// <returns></returns>
         public static DataTable GetTraitWebState(int taskid) {
-            DataTable dt = EntityBaseID.GetTable("select * from WebSite where ParentID="+taskid); 
-            return dt;
+            return EntityBaseID.GetTable("select * from WebSite where ParentID="+taskid);
         }
 
 
