@@ -60,7 +60,7 @@ namespace SYRAVIO.VALBETOR.DataManage
 		}
 		public static bool ExportResourceBag(int dirid,string filename,IShowProgress ShowProgress)
 		{
-			StreamWriter sw=new StreamWriter(filename,false,System.Text.Encoding.GetEncoding("GB2312"));
+			using StreamWriter sw=new StreamWriter(filename,false,System.Text.Encoding.GetEncoding("GB2312"));
 			sw.WriteLine("<?xml version=\"1.0\" encoding=\"GB2312\" ?>");
 			sw.WriteLine("<copyright>");
 			//信号通道的信息-Start
@@ -123,7 +123,7 @@ namespace SYRAVIO.VALBETOR.DataManage
 		}
 		private void ImportResourceBagToDir(int dirid,string filename,IShowProgress ShowProgress,IGetMessage GetMessage)
 		{
-			XmlTextReader xmlReader=new XmlTextReader(filename);
+			using XmlTextReader xmlReader=new XmlTextReader(filename);
 			xmlReader.XmlResolver=null;
 			xmlReader.Read();
 			XmlDocument doc = new XmlDocument();
@@ -157,7 +157,7 @@ namespace SYRAVIO.VALBETOR.DataManage
 				newEntityDirectory.TBTagType=System.Convert.ToInt32(xn.Attributes[ReadWriteConfig.ReadConfig("WriteResourceBag","DirTagType")].Value);
 				newEntityDirectory.TBParentID=pid;
 				int iTB=newEntityDirectory.AddEntity("TBName,TBDesc,TBTagType,TBParentID");
-				if(iTB<0){}//失败处理
+				if(iTB<0){improttag=GetMessage.GetMessageYes(-1209);return;}//失败处理
 				newid=EntityDirectory.IsRepeat(tmpname,pid);
 			}
 			else
@@ -211,8 +211,8 @@ namespace SYRAVIO.VALBETOR.DataManage
 							TmpED.DeleteEntity("TBID");
 							iTB=EntityDataTable.AddDataByNewEntityData(newEntityDataTable,Tags);
 						}
-						setbar(xn.ChildNodes.Count,i+1,ReadWriteConfig.ReadConfig("SystemWindowName","Just")+ReadWriteConfig.ReadConfig("SystemWindowName","Impro")+":"+xn.ChildNodes[i].Attributes[ReadWriteConfig.ReadConfig("WriteResourceBag","Title")].Value,ShowProgress);
 					}
+					setbar(xn.ChildNodes.Count,i+1,ReadWriteConfig.ReadConfig("SystemWindowName","Just")+ReadWriteConfig.ReadConfig("SystemWindowName","Impro")+":"+xn.ChildNodes[i].Attributes[ReadWriteConfig.ReadConfig("WriteResourceBag","Title")].Value,ShowProgress);
 				}
 				else if(xn.ChildNodes[i].Name=="dir")
 				{

@@ -19,10 +19,10 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
 		private IReadSetting m_Setting;
 		//模板内容
 		private StringBuilder m_FileContent;
-        //关键字开始标记
-        const string signBegin = "ZHLD_SING_TAG_BEGIN";
+        //关键字开始标记（非英文字符，英文关键字匹配不到标记内）
+        const string signBegin = "\uE000";
         //关键字结束标记
-        const string signEnd = "ZHLD_SING_TAG_End";
+        const string signEnd = "\uE001";
 		public CreateHtmlFile(string FilePath,IReadSetting Setting)
 		{
 			m_FilePath=FilePath;

@@ -45,6 +45,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm {
         }
         public int KeywordsInStringCount(string String) {
             int iResult = 0, StartPos;
+            if (m_Keywords == null) return iResult;
             foreach (string keyword in m_Keywords) {
                 if (keyword.Length > 0) {
                     StartPos = String.IndexOf(keyword, 0);

@@ -21,10 +21,10 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
         private static string filename;
         //站点根目录
         private static string AppPath;
-        //绘制标记起点
-        public static string signBegin = "MELDEZA_SING_TAG_BEGIN";
+        //绘制标记起点（非英文字符，英文关键字匹配不到标记内）
+        public static string signBegin = "\uE000";
         //绘制标记终点
-        public static string signEnd = "MELDEZA_SING_TAG_End";
+        public static string signEnd = "\uE001";
 
         #region ini 读写
         // 声明INI文件的读写操作函数
@@ -122,7 +122,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Comm
             {
 
                 string id = dt.Rows[i]["Id"].ToString();
-                string Name = transferrStr(dt.Rows[i]["Name"].ToString());
+                string Name = transferrStrAll(dt.Rows[i]["Name"].ToString());
                 string Initial = dt.Rows[i]["Initial"].ToString().Replace("&", "&amp;");
                 string Sum = dt.Rows[i]["sum"].ToString();
                 strTagsXml += "<tags"

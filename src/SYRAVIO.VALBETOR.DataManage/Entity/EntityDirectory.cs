@@ -211,7 +211,7 @@ namespace SYRAVIO.VALBETOR.DataManage.Entity
 		/// <returns>总是返回true</returns>
 		public static bool ExportResourceBag(int dirid,string filename)
 		{
-			System.IO.StreamWriter sw=new System.IO.StreamWriter(filename,false,System.Text.Encoding.GetEncoding("GB2312"));
+			using System.IO.StreamWriter sw=new System.IO.StreamWriter(filename,false,System.Text.Encoding.GetEncoding("GB2312"));
 
 			sw.WriteLine("<?xml version=\"1.0\" encoding=\"GB2312\" ?>");
 			sw.WriteLine("<copyright>");
